@@ -49,7 +49,7 @@ public class BombSelectionUI : MonoBehaviour
                 // Locked items show the store price instead of a play button.
                 bombPrice.text = IAP.Instance.GetPriceForProduct(selected.ProductID);
             }
-            bombName.text = selected.productID;
+            bombName.text = selected.ProductID;
             // Shows the whole seconds elapsed since timePurchased.
             int seconds = (int)(System.DateTime.Now -selected.timePurchased).TotalSeconds;
             bombUnlockTime.text = seconds.ToString();

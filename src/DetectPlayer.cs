@@ -21,7 +21,7 @@ class DetectPlayer
             return false;
         }
         Tile detectedTile = nextTile(start);
-        while (detectedTile != null && distance < maxRange && detectedTile.type == Tile.TileType.EMPTY)
+        while (detectedTile != null && distance < maxRange && detectedTile.type == TileType.FLOOR)
         {
             GameObject obj = detectedTile.GetEntity();
             if (obj != null && obj.GetComponent(componentType) != null)
@@ -59,7 +59,7 @@ class DetectPlayer
             return false;
         }
         Tile detectedTile = nextTile(start);
-        while (detectedTile != null && distance < maxRange && detectedTile.type == Tile.TileType.EMPTY)
+        while (detectedTile != null && distance < maxRange && detectedTile.type == TileType.FLOOR)
         {
             if (detectedTile.GetBomb())
             {

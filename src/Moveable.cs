@@ -9,7 +9,7 @@ public enum Movement
 
 public enum Direction
 {
-	Up, Down, Left, Right, None
+	Up, Down, Left, Right, None, All
 };
 
 

@@ -1,0 +1,27 @@
+// Stand-in for the Unity engine's Rect: an x/y/width/height rectangle.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public override string ToString()
+        {
+            return "(x:" + x + ", y:" + y + ", width:" + width + ", height:" + height + ")";
+        }
+    }
+}
