@@ -160,6 +160,7 @@ namespace UnityEngine
             AudioListener.volume = 1f;
             AudioListener.pause = false;
             Application.loadedLevel = 0;
+            Exceptions.Clear();
         }
 
         internal static void Register(Object o)
@@ -356,13 +357,18 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e) when (e.InnerException != null)
             {
+                Exceptions.Add(e.InnerException);
                 Console.Error.WriteLine(e.InnerException.ToString());
             }
             catch (Exception e)
             {
+                Exceptions.Add(e);
                 Console.Error.WriteLine(e.ToString());
             }
         }
+
+        /// <summary>Host-facing: the exceptions script messages threw since the last Reset.</summary>
+        public static readonly List<Exception> Exceptions = new List<Exception>();
 
         private static Action[] BuildMessages(Component c)
         {
