@@ -748,12 +748,13 @@ public class SceneBuilder
 
         GameObject top = Panel("TopBar", root.transform).gameObject;
         GameOver.topRow = top.AddComponent<GameOverTopBar>();
-        GameOver.topRow.rateUs = MakeButton("RateUs", top.transform, null, "RATE_US").gameObject;
+        // Rating opens the store page, which is outside the game: the row is a caption, no button.
+        GameOver.topRow.rateUs = Go("RateUs", top.transform, true);
+        Caption("RateUsLabel", GameOver.topRow.rateUs.transform, "RATE_US");
         GameOver.topRow.coinsToGo = Go("CoinsToGo", top.transform, true);
         GameOver.topRow.txtCoinsToGo = MakeText("CoinsToGoText", GameOver.topRow.coinsToGo.transform);
         GameOver.topRow.winAPrize = Go("TopWinAPrize", top.transform, true);
         Caption("TopWinAPrizeLabel", GameOver.topRow.winAPrize.transform, "WIN_A_PRIZE");
-        Buttons["RateUs"].onClick.AddListener(RateUs);
 
         GameObject middle = Panel("MiddleBar", root.transform).gameObject;
         GameOver.middleRow = middle.AddComponent<GameOverMiddleBar>();
@@ -787,14 +788,6 @@ public class SceneBuilder
         MakeButton("GameOverPlay", p, GameOverTaskBar.Play, "PLAY");
         MakeButton("SharePhoto", p, UploadImage.TakePhoto, "SHARE");
         MakeButton("GameOverHome", p, MenuFlow.ShowStartScreen, "BACK");
-    }
-
-    /// <summary>The store page is outside the game; rating is remembered and saved.</summary>
-    void RateUs()
-    {
-        GameAnalytics.GetInstance().hasRated = true;
-        DataManager.GetInstance().Save();
-        GameOver.topRow.Close();
     }
 
     void BuildGift(Transform canvas)
