@@ -311,8 +311,12 @@ public class SceneBuilder
         ac.AddState("bomb", 0.5f);
         ac.AddState("bombjumpoff", 0.4f);
         ac.AddState("kick", 0.3f);
-        ac.AddTriggerTransition(null, "DropBomb", "bomb");
-        ac.AddTriggerTransition(null, "KickBomb", "kick");
+        // Dropping and kicking start from the living states only: Die is the end.
+        foreach (string from in new[] { "Idle", "Run", "bomb", "bombjumpoff", "kick" })
+        {
+            ac.AddTriggerTransition(from, "DropBomb", "bomb");
+            ac.AddTriggerTransition(from, "KickBomb", "kick");
+        }
         ac.AddBoolTransition("bomb", "Navigating", true, "bombjumpoff");
         ac.AddExitTransition("bombjumpoff", "Idle");
         ac.AddExitTransition("kick", "Idle");
