@@ -54,12 +54,6 @@ public class Player : MonoBehaviour
         {
             return;
         }
-        // A tile that dropped away under the player takes the player with it.
-        if (entityFall != null && entityFall.HasDropped())
-        {
-            Fall();
-            return;
-        }
         Tile tile = GetCurrentTile();
         if (tile == null)
         {

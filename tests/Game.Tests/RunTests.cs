@@ -134,6 +134,16 @@ public class RunTests : GameTest
     }
 
     [Fact]
+    public void APlayerWhoseRowFallsAwayDiesThroughAShield()
+    {
+        StartRun();
+        Player.AddShield();
+        Run("wait 900");
+        Assert.False(Player.Alive);
+        Assert.Equal(MenuFlow.Screen.Continue, MenuFlow.Instance.GetCurrentScreen());
+    }
+
+    [Fact]
     public void ACoinAndEachPowerUpIsCollected()
     {
         StartRun();
