@@ -70,6 +70,7 @@ public class Bomb : Poolable, IEntity
         }
         GetComponent<Moveable>().RemoveAll();
         GetComponent<Moveable>().Stop();
+        GetComponent<Moveable>().Reset();
         
         bombModel.transform.rotation = Quaternion.identity;
 

@@ -100,6 +100,7 @@ public class Moveable : MonoBehaviour
 		currentMainTile = null;
 		currentSecondaryTile = null;
 		movementState = Movement.Stopped;
+		lastGoodMovement = Movement.Stopped;
 		collidedWithBomb = null;
 		jumpCurrentTime = 0;
 	}

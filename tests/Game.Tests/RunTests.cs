@@ -113,6 +113,13 @@ public class RunTests : GameTest
 
         Assert.True(TileOf(bomb).r > 3, Where);
         Assert.Equal(7, TileOf(bomb).c);
+
+        // The pool hands the same bomb back: kicked right against the wall in column 14, it stays
+        // put rather than sliding on up, in its first kick's direction.
+        bomb.Explode();
+        Assert.Same(bomb, PutBomb(13, 2));
+        Run("key S 24\nkey D 180\nwait 60");
+        Assert.True(TileOf(bomb) == At(13, 2), Where);
     }
 
     [Fact]
