@@ -461,9 +461,12 @@ public class SceneBuilder
 
     void BuildCameras()
     {
+        // The track moves the rig; the shake moves the camera inside it, so shakes never add up.
+        GameObject rig = Go("Camera Rig");
+        rig.transform.position = new Vector3(7f, 12f, -4f);
         MainCamera = MakeCamera("Main Camera", true);
-        MainCamera.transform.position = new Vector3(7f, 12f, -4f);
-        CameraTrack = MainCamera.gameObject.AddComponent<PerspectiveCameraTrack>();
+        MainCamera.transform.SetParent(rig.transform, false);
+        CameraTrack = rig.AddComponent<PerspectiveCameraTrack>();
         CameraTrack.cameraPositionOffset = new Vector3(0f, 12f, -6f);
         CameraTrack.panLerp = 3f;
         CameraTrack.zoomInHeight = 12f;

@@ -16,6 +16,7 @@ public class CameraShake : MonoBehaviour
         if (camTransform == null) {
             camTransform = GetComponent(typeof(Transform)) as Transform;
         }
+        originalPos = camTransform.localPosition;
     }
 
     /// <summary>
@@ -32,11 +33,11 @@ public class CameraShake : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs after every Update, so the shake is added after other scripts have placed the camera
-    /// this frame.
+    /// Runs after every Update, so the shake is added after other scripts have placed the camera's
+    /// parent this frame. Each shake starts from the rest position taken at Start, so shakes never
+    /// add up.
     /// </summary>
     void LateUpdate() {
-        originalPos = camTransform.localPosition;
         shakeMultiplier = WarningIndicator.Instance.GetWarningLevel();
         rumbleAudio.volume = shakeMultiplier;
         // The shake radius scales with the warning level. For example, a level of 0.5 with a

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -141,11 +142,22 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void APlayerWhoseRowFallsAwayDiesThroughAShield()
+    public void AsTheEdgeNearsTheCameraShakesAndThenTheFallingRowKillsThroughAShield()
     {
         StartRun();
         Player.AddShield();
-        Run("wait 900");
+        // The camera follows the player a row up, then shakes around that point and never drifts.
+        Run("key W 24\nwait 120");
+        Vector3 followed = Player.transform.position + host.Scene.CameraTrack.cameraPositionOffset;
+        float radius = host.Scene.CameraShake.maxShakeAmount, farthest = 0f;
+        for (int frame = 0; frame < 900 && Player.Alive; frame++)
+        {
+            Run("wait 1");
+            Vector3 off = Camera.main.transform.position - followed;
+            farthest = Mathf.Max(farthest, new Vector2(off.x, off.z).magnitude);
+        }
+        Assert.InRange(farthest, 0.01f, radius);
+        Run("wait 120");
         Assert.False(Player.Alive);
         Assert.Equal(MenuFlow.Screen.Continue, MenuFlow.Instance.GetCurrentScreen());
     }
