@@ -58,10 +58,6 @@ namespace UnityEngine
             {
                 throw new ArgumentNullException(nameof(objectToOverwrite));
             }
-            if (string.IsNullOrWhiteSpace(json))
-            {
-                return;
-            }
             JsonDocument doc;
             try
             {

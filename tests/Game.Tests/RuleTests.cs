@@ -76,17 +76,21 @@ public class RuleTests : GameTest
     public void ADamagedSaveIsReportedAndStartsAsAFirstRun()
     {
         Start();
-        Run("click Settings\nclick Audio");
-        string file = Path.Combine(dataPath, "savedata.json");
-        string text = File.ReadAllText(file);
-        File.WriteAllText(file, text.Substring(0, text.Length / 2));
+        // A file cut in half, then a blank (0-byte) file: each is damaged, neither starts muted.
+        foreach (bool blank in new[] { false, true })
+        {
+            Run("click Settings\nclick Audio");
+            string file = Path.Combine(dataPath, "savedata.json");
+            string text = File.ReadAllText(file);
+            File.WriteAllText(file, blank ? "" : text.Substring(0, text.Length / 2));
 
-        string printed = Seen.Errors(() => Start());
-        Assert.Contains("damaged", printed);
-        Assert.True(GameAnalytics.GetInstance().firstTime);
-        Assert.True(GameAnalytics.GetInstance().audioOn);
-        Assert.Equal(1f, AudioListener.volume);
-        Assert.Equal(MenuFlow.Screen.Start, MenuFlow.Instance.GetCurrentScreen());
+            string printed = Seen.Errors(() => Start());
+            Assert.Contains("damaged", printed);
+            Assert.True(GameAnalytics.GetInstance().firstTime);
+            Assert.True(GameAnalytics.GetInstance().audioOn);
+            Assert.Equal(1f, AudioListener.volume);
+            Assert.Equal(MenuFlow.Screen.Start, MenuFlow.Instance.GetCurrentScreen());
+        }
     }
 
     [Fact]
