@@ -158,9 +158,15 @@ public class Host
         return b != null && b.gameObject.activeInHierarchy && b.enabled && b.interactable;
     }
 
+    /// <summary>None while an ad plays: it covers the screen, as on a phone.</summary>
     public List<Button> ShownButtons()
     {
-        return UnityEngine.Object.FindObjectsOfType<Button>().Where(Shown).ToList();
+        return UnityEngine.Object.FindObjectsOfType<Button>().Where(b => Shown(b) && !Services.AdNetwork.IsShowing).ToList();
+    }
+
+    static IEnumerable<string> ShownGuiButtons()
+    {
+        return Services.AdNetwork.IsShowing ? Enumerable.Empty<string>() : GUI.LastButtons;
     }
 
     /// <summary>Presses a shown UI button by its GameObject name, or a GUI button by its text.</summary>
@@ -174,7 +180,7 @@ public class Host
             EngineLoop.Frame();
             return "";
         }
-        if (GUI.LastButtons.Contains(name))
+        if (ShownGuiButtons().Contains(name))
         {
             GUI.Click(name);
             EngineLoop.Frame();
@@ -191,7 +197,7 @@ public class Host
         sb.Append("screen: ").Append(screen).Append('\n');
         foreach (string t in VisibleTexts())
             sb.Append("  ").Append(t).Append('\n');
-        sb.Append("buttons: ").Append(string.Join(", ", ShownButtons().Select(b => b.gameObject.name).Concat(GUI.LastButtons))).Append('\n');
+        sb.Append("buttons: ").Append(string.Join(", ", ShownButtons().Select(b => b.gameObject.name).Concat(ShownGuiButtons()))).Append('\n');
         if (screen == MenuFlow.Screen.InGame || screen == MenuFlow.Screen.Continue || screen == MenuFlow.Screen.ContinueResume)
             sb.Append(MapText());
         else

@@ -20,6 +20,12 @@ namespace Services
 
         public static float AdLength = 3f;
 
+        /// <summary>Host-facing: an ad is playing and covers the screen.</summary>
+        public static bool IsShowing
+        {
+            get { return pending != null; }
+        }
+
         public static bool IsReady()
         {
             return Available;

@@ -197,8 +197,11 @@ public class EnemyAndFlowTests : GameTest
         DieOnOwnBomb();
         string countdown = host.Scene.ContinueScreen.txtCountdown.text;
         Run("click AdContinue\nwait 170");
-        // The ad plays (3 s) while the countdown waits.
+        // The ad plays (3 s) while the countdown waits; it covers the screen, so nothing can be
+        // pressed a second time.
         Assert.Equal(MenuFlow.Screen.Continue, Screen);
+        Assert.Contains("buttons: \n", host.Show());
+        Assert.StartsWith("no button", host.Execute("click AdContinue"));
         Assert.Equal(countdown, host.Scene.ContinueScreen.txtCountdown.text);
         Run("wait 20");
         Assert.Equal(MenuFlow.Screen.ContinueResume, Screen);
