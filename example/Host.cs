@@ -10,12 +10,12 @@ using TMPro;
 
 /// <summary>
 /// Does the host's part that Unity does for a loaded scene: builds the scene, runs the frame loop
-/// and turns text commands (DESIGN section 6) into input, clicks and views.
+/// and turns text commands (one a line: wait, key, swipe, tap, hold, click, show, quit) into input,
+/// clicks and views.
 /// </summary>
 public class Host
 {
     public SceneBuilder Scene;
-    public int Seed;
 
     public const int RowsAhead = 8, RowsBehind = 3;
 
@@ -24,7 +24,7 @@ public class Host
         EngineLoop.Reset();
         ResetGameStatics();
         UnityEngine.Random.InitState(seed);
-        Host host = new Host { Seed = seed, Scene = new SceneBuilder() };
+        Host host = new Host { Scene = new SceneBuilder() };
         host.Scene.Build();
         EngineLoop.Run(3);
         return host;

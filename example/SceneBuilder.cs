@@ -56,10 +56,6 @@ public class SceneBuilder
     public CoinGiftUI Gift;
     public ThreeDeeUIScreen ThreeDee;
     public FPSDisplay FPSDisplay;
-    /// <summary>Every UI button by its GameObject name (the name `click` takes).</summary>
-    public readonly Dictionary<string, Button> Buttons = new Dictionary<string, Button>();
-    /// <summary>Every prefab template by name.</summary>
-    public readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
 
     static readonly Collision Walls = Collision.PermanentWall | Collision.DestructableWall;
     static readonly Collision AllButPathfinding = (Collision)0x7FFFFFF7;
@@ -189,7 +185,6 @@ public class SceneBuilder
     GameObject Prefab(GameObject template)
     {
         EngineLoop.MakePrefab(template);
-        Prefabs[template.name] = template;
         return template;
     }
 
@@ -251,7 +246,6 @@ public class SceneBuilder
     {
         GameObject go = Template(name);
         Moveable m = AddMoveable(go, Moveable.MoveableType.Bomb, Collision.Bomb, AllButPathfinding, 6f);
-        m.stopOnCollision = true;
         GameObject model = new GameObject("Model");
         model.transform.SetParent(go.transform, false);
         Bomb bomb = spike ? go.AddComponent<SpikeBomb>() : go.AddComponent<Bomb>();
@@ -558,7 +552,6 @@ public class SceneBuilder
             b.onClick.AddListener(onClick);
         if (key != null)
             Caption(name + "Label", go.transform, key);
-        Buttons[name] = b;
         return b;
     }
 
@@ -575,7 +568,7 @@ public class SceneBuilder
         return f;
     }
 
-    // ---------------------------------------------------------------- screens (DESIGN section 5)
+    // ---------------------------------------------------------------- screens and their buttons
 
     void BuildStartScreen(Transform canvas)
     {

@@ -11,12 +11,6 @@ public class ScreenShot : MonoBehaviour
 {
     public static ScreenShot Instance;
 
-    /// <summary>
-    /// Optional template for the photo (an Image with a RectTransform); without it a new object is
-    /// made.
-    /// </summary>
-    public Image photoTemplate;
-
     void Awake()
     {
         Instance = this;
@@ -34,19 +28,9 @@ public class ScreenShot : MonoBehaviour
         texture.Apply();
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
 
-        Image photo;
-        if (photoTemplate != null)
-        {
-            GameObject go = Instantiate(photoTemplate.gameObject);
-            go.SetActive(true);
-            photo = go.GetComponent<Image>();
-        }
-        else
-        {
-            GameObject go = new GameObject("Screenshot");
-            go.AddComponent<RectTransform>();
-            photo = go.AddComponent<Image>();
-        }
+        GameObject go = new GameObject("Screenshot");
+        go.AddComponent<RectTransform>();
+        Image photo = go.AddComponent<Image>();
         photo.sprite = sprite;
         return photo;
     }

@@ -78,19 +78,6 @@ public class Shop : MonoBehaviour
     }
 
     /// <summary>
-    /// Searches both categories; null when no item has the ID.
-    /// </summary>
-    public static ShopItem FindItem(string productId)
-    {
-        foreach (ShopItem item in AllItems())
-        {
-            if (item.ProductID == productId)
-                return item;
-        }
-        return null;
-    }
-
-    /// <summary>
     /// Loads this shop's items and selects the saved character, or the first item.
     /// </summary>
     public void Init()

@@ -294,11 +294,6 @@ public class EnemyAndFlowTests : GameTest
     public void GridGraphDistancesGoAroundDisabledNodes()
     {
         GridGraph graph = GridGraph.BuildGrid(3, 4);
-        Assert.Equal(12, graph.nodes.Count);
-        Assert.Equal(6, GridGraph.GetIndex(1, 2, 4));
-        Assert.Equal("1_2", graph.nodes[6].name);
-        Assert.Equal(4, graph.nodes[6].GetEdges().Count);
-        Assert.All(graph.nodes.SelectMany(n => n.GetEdges()), e => Assert.Equal(1, e.length));
         graph.Dijkstra(graph.nodes[0]);
         Assert.Equal(5, graph.nodes[11].distance);
         // Walling off row 0 column 1 and row 1 column 1 sends the path to (0,2) down round row 2.

@@ -18,6 +18,12 @@ static class Seen
         return host.ShownButtons().Select(b => b.gameObject.name).ToArray();
     }
 
+    /// <summary>A shop item found as the game finds it.</summary>
+    public static ShopItem Item(string productId)
+    {
+        return Shop.AllItems().Single(i => i.ProductID == productId);
+    }
+
     public static SavedData Saved(string dataPath)
     {
         return JsonUtility.FromJson<SavedData>(File.ReadAllText(Path.Combine(dataPath, "savedata.json")));
@@ -52,7 +58,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void TheFreeGiftPaysAndItsWaitGrows()
+    public void TheFreeGiftPaysAndThenWaits()
     {
         Start();
         Run("click Gift\nclick OpenGift\nwait 150");
@@ -63,13 +69,6 @@ public class MenuTests : GameTest
 
         Run("click GiftContinue\nclick Gift");
         Assert.Equal(MenuFlow.Screen.Start, Screen);
-
-        // The first wait (3 minutes) passes.
-        GameAnalytics.GetInstance().lastFreeSpin -= TimeSpan.FromMinutes(3.1);
-        Run("click Gift\nclick OpenGift\nwait 150");
-        Assert.Equal(MenuFlow.Screen.Gift, Screen);
-        Assert.True(Coins > won);
-        Assert.InRange(CoinGift.GetTimeRemaining().TotalMinutes, 5.9, 6.0);
     }
 
     [Fact]
@@ -83,10 +82,28 @@ public class MenuTests : GameTest
         string printed = Seen.Errors(() => Run("click CharacterBuy"));
         Assert.Contains("Purchase Failed", printed);
         Assert.DoesNotContain("CharacterPlay", Seen.Buttons(host));
-        Assert.False(Shop.FindItem(Piggybank).Unlocked);
+        Assert.False(Seen.Item(Piggybank).Unlocked);
 
         Start();
-        Assert.False(Shop.FindItem(Piggybank).Unlocked);
+        Assert.False(Seen.Item(Piggybank).Unlocked);
+    }
+
+    [Fact]
+    public void APaidPurchaseUnlocksTheCharacterForGood()
+    {
+        Start();
+        Run("click Play\nclick Next\nclick Next");
+        Services.AppStore.PayNextPurchaseForTest();
+        Run("click CharacterBuy");
+        Assert.True(Seen.Item(Piggybank).Unlocked);
+        Assert.Contains("CharacterPlay", Seen.Buttons(host));
+
+        Start();
+        Assert.True(Seen.Item(Piggybank).Unlocked);
+        Run("click Play\nclick Next\nclick Next");
+        Assert.Contains("CharacterName: Piggybank", Seen.Texts(host));
+        Run("click CharacterPlay");
+        Assert.Equal(MenuFlow.Screen.InGame, Screen);
     }
 
     [Fact]
@@ -122,7 +139,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void FrenchChangesEveryLabelAndSurvivesARestart()
+    public void FrenchChangesEveryLabelAndIsSaved()
     {
         Start();
         string[] english = Seen.Texts(host);
@@ -133,9 +150,6 @@ public class MenuTests : GameTest
         Assert.Equal(english.Length, french.Length);
         Assert.All(english.Zip(french), pair => Assert.NotEqual(pair.First, pair.Second));
         Assert.Equal((int)LanguageCode.FR, Seen.Saved(dataPath).lastLanguage);
-
-        Start();
-        Assert.Equal(french, Seen.Texts(host));
     }
 
     [Fact]

@@ -68,8 +68,8 @@ public class RuleTests : GameTest
         Assert.False(ga.shownTutorial);
         Assert.Equal(0, Bank.GetInstance().GetCoinBalance());
         Assert.Equal(LanguageCode.EN, Language.CurrentLanguage);
-        Assert.True(Shop.FindItem("character.Explorer").Unlocked);
-        Assert.False(Shop.FindItem("bomb.Spiky").Unlocked);
+        Assert.True(Seen.Item("character.Explorer").Unlocked);
+        Assert.False(Seen.Item("bomb.Spiky").Unlocked);
     }
 
     [Fact]
