@@ -27,16 +27,12 @@ public class SceneBuilder
     public ControlLogic ControlLogic;
     public Gestures Gestures;
     public BombDropUI BombDropUI;
-    public WorldUI WorldUI;
-    public WarningIndicator WarningIndicator;
     public BestScoreBanner BestScoreBanner;
     public Camera MainCamera, OverviewCamera, CharacterCamera, BombCamera, GiftCamera, SnapshotCamera;
     public PerspectiveCameraTrack CameraTrack;
     public OrthographicCameraTrack OverviewTrack;
     public CameraShake CameraShake;
-    public BWEffect BWEffect;
     public PostProcessFilter PostProcess;
-    public ScreenShot ScreenShot;
     public BasicScreenUI StartScreen;
     public TapToStartAnimation TapToStart;
     public CharacterSelectionUI CharacterSelection;
@@ -55,7 +51,6 @@ public class SceneBuilder
     public UploadImage UploadImage;
     public CoinGiftUI Gift;
     public ThreeDeeUIScreen ThreeDee;
-    public FPSDisplay FPSDisplay;
 
     static readonly Collision Walls = Collision.PermanentWall | Collision.DestructableWall;
     static readonly Collision AllButPathfinding = (Collision)0x7FFFFFF7;
@@ -69,9 +64,9 @@ public class SceneBuilder
         MenuFlow = main.AddComponent<MenuFlow>();
         LoadScreen = main.AddComponent<LoadScreen>();
         PostProcess = main.AddComponent<PostProcessFilter>();
-        ScreenShot = main.AddComponent<ScreenShot>();
-        FPSDisplay = main.AddComponent<FPSDisplay>();
-        WarningIndicator = Go("WarningIndicator").AddComponent<WarningIndicator>();
+        main.AddComponent<ScreenShot>();
+        main.AddComponent<FPSDisplay>();
+        Go("WarningIndicator").AddComponent<WarningIndicator>();
 
         BuildMap();
         BuildPlayer();
@@ -470,7 +465,7 @@ public class SceneBuilder
         CameraShake.camTransform = MainCamera.transform;
         CameraShake.maxShakeAmount = 0.3f;
         CameraShake.rumbleAudio = AddAudio(MainCamera.gameObject);
-        BWEffect = MainCamera.gameObject.AddComponent<BWEffect>();
+        MainCamera.gameObject.AddComponent<BWEffect>();
 
         OverviewCamera = MakeCamera("Overview Camera", false);
         OverviewCamera.orthographicSize = 8f;
@@ -500,7 +495,7 @@ public class SceneBuilder
         GameObject world = Go("WorldCanvas", null, true);
         world.AddComponent<Canvas>();
         ((RectTransform)world.transform).sizeDelta = new Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height);
-        WorldUI = world.AddComponent<WorldUI>();
+        world.AddComponent<WorldUI>();
         GameObject drop = Go("BombDropUI", world.transform, true);
         BombDropUI = drop.AddComponent<BombDropUI>();
         BombDropUI.player = PlayerObject;
