@@ -32,9 +32,6 @@ namespace VoxelBusters.NativePlugins
 
     public class SharingService
     {
-        /// <summary>Host-facing: the text of the last shared sheet.</summary>
-        public string LastText { get; private set; }
-
         /// <summary>Host-facing: the image path of the last shared sheet.</summary>
         public string LastImagePath { get; private set; }
 
@@ -44,7 +41,6 @@ namespace VoxelBusters.NativePlugins
             {
                 throw new FileNotFoundException("Shared image not found", sheet.ImagePath);
             }
-            LastText = sheet.Text;
             LastImagePath = sheet.ImagePath;
             Console.WriteLine("share: " + sheet.Text + " " + sheet.ImagePath);
             if (onCompletion != null)
@@ -55,7 +51,6 @@ namespace VoxelBusters.NativePlugins
 
         internal void Clear()
         {
-            LastText = null;
             LastImagePath = null;
         }
     }

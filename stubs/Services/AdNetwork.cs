@@ -6,8 +6,7 @@ namespace Services
     public enum AdResult
     {
         Finished,
-        Skipped,
-        Failed
+        Skipped
     }
 
     public static class AdNetwork

@@ -7,14 +7,7 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult
     {
-        Ok,
-        NotInitialized,
-        AnalyticsDisabled,
-        TooManyItems,
-        SizeLimitReached,
-        TooManyRequests,
-        InvalidData,
-        UnsupportedPlatform
+        Ok
     }
 
     public static class Analytics
@@ -22,11 +15,6 @@ namespace UnityEngine.Analytics
         /// <summary>Host-facing: every CustomEvent call, in order.</summary>
         public static readonly List<KeyValuePair<string, IDictionary<string, object>>> Events =
             new List<KeyValuePair<string, IDictionary<string, object>>>();
-
-        public static AnalyticsResult CustomEvent(string customEventName)
-        {
-            return CustomEvent(customEventName, new Dictionary<string, object>());
-        }
 
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {

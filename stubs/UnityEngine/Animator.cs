@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum AnimatorUpdateMode
     {
         Normal,
-        AnimatePhysics,
         UnscaledTime
     }
 
@@ -125,11 +124,6 @@ namespace UnityEngine
             triggers.Add(StringToHash(name));
         }
 
-        public void SetTrigger(int id)
-        {
-            triggers.Add(id);
-        }
-
         public void SetBool(string name, bool value)
         {
             bools[StringToHash(name)] = value;
@@ -155,11 +149,6 @@ namespace UnityEngine
         {
             state = stateName;
             timeInState = 0f;
-        }
-
-        public void Play(string stateName, int layer)
-        {
-            Play(stateName);
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Application: the save folder and a recorded level load.
+// Stand-in for the Unity engine's Application: the save folder and a level load that loads nothing.
 using System;
 using System.IO;
 
@@ -21,13 +21,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The index last passed to LoadLevel (nothing else is loaded).</summary>
-        public static int loadedLevel { get; internal set; }
-
         [Obsolete("Use SceneManager.LoadScene")]
         public static void LoadLevel(int index)
         {
-            loadedLevel = index;
         }
     }
 }

@@ -5,13 +5,8 @@ namespace UnityEngine
 {
     public struct Ray
     {
-        public Vector3 origin;
-        public Vector3 direction;
-
         public Ray(Vector3 origin, Vector3 direction)
         {
-            this.origin = origin;
-            this.direction = direction.normalized;
         }
     }
 
@@ -22,7 +17,6 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled = true;
     }
 
     public static class Physics
@@ -38,8 +32,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public RenderTexture targetTexture;
 
         /// <summary>The first enabled camera on an active object.</summary>
         public static Camera main

@@ -12,12 +12,7 @@ namespace UnityEngine
         private const BindingFlags FieldFlags =
             BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static Object Instantiate(Object original, Transform parent)
-        {
-            return Instantiate(original, parent, null, null);
-        }
-
-        internal static Object Instantiate(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original)
         {
             if (original is null || original.destroyed)
             {
@@ -48,16 +43,6 @@ namespace UnityEngine
                         CopyFields(c, map[c], map);
                     }
                 }
-            }
-            if (parent != null)
-            {
-                cloneRoot.transform.parentTransform = parent;
-                parent.children.Add(cloneRoot.transform);
-            }
-            if (position.HasValue)
-            {
-                cloneRoot.transform.position = position.Value;
-                cloneRoot.transform.rotation = rotation.Value;
             }
             EngineLoop.RefreshHierarchy(cloneRoot);
             return (Object)map[original];

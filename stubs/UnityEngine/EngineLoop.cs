@@ -20,11 +20,6 @@ namespace UnityEngine
         private static bool started;
         private static bool inFrame;
 
-        public static int FrameCount
-        {
-            get { return Time.frameCount; }
-        }
-
         /// <summary>Runs one fixed 1/60 s frame.</summary>
         public static void Frame()
         {
@@ -159,7 +154,6 @@ namespace UnityEngine
             Services.AppStore.ResetState();
             AudioListener.volume = 1f;
             AudioListener.pause = false;
-            Application.loadedLevel = 0;
             Exceptions.Clear();
         }
 

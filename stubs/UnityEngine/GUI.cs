@@ -5,15 +5,7 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        UpperLeft
     }
 
     public class GUIStyleState
@@ -29,13 +21,6 @@ namespace UnityEngine
 
         public GUIStyle()
         {
-        }
-
-        public GUIStyle(GUIStyle other)
-        {
-            alignment = other.alignment;
-            fontSize = other.fontSize;
-            normal = new GUIStyleState { textColor = other.normal.textColor };
         }
     }
 
@@ -57,11 +42,6 @@ namespace UnityEngine
             pendingClicks.Add(buttonText);
         }
 
-        public static void Label(Rect position, string text)
-        {
-            labels.Add(text);
-        }
-
         public static void Label(Rect position, string text, GUIStyle style)
         {
             labels.Add(text);
@@ -71,11 +51,6 @@ namespace UnityEngine
         {
             buttons.Add(text);
             return pendingClicks.Remove(text);
-        }
-
-        public static bool Button(Rect position, string text, GUIStyle style)
-        {
-            return Button(position, text);
         }
 
         internal static void BeginPass()

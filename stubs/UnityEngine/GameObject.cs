@@ -11,10 +11,6 @@ namespace UnityEngine
         internal bool isTemplate;
         private bool active = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, null)
         {
         }
@@ -41,11 +37,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return transformComponent; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public bool activeSelf
@@ -188,18 +179,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            Collect(transformComponent, includeInactive, list, true);
-            return list.Count > 0 ? list[0] : default(T);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return GetComponentsInChildren<T>(false);
@@ -208,35 +187,27 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
-            Collect(transformComponent, includeInactive, list, false);
+            Collect(transformComponent, includeInactive, list);
             return list.ToArray();
         }
 
-        private static bool Collect<T>(Transform t, bool includeInactive, List<T> list, bool firstOnly)
+        private static void Collect<T>(Transform t, bool includeInactive, List<T> list)
         {
             if (!includeInactive && !t.gameObject.activeInHierarchy)
             {
-                return false;
+                return;
             }
             foreach (Component c in t.gameObject.components)
             {
                 if (!c.destroyed && c is T found)
                 {
                     list.Add(found);
-                    if (firstOnly)
-                    {
-                        return true;
-                    }
                 }
             }
             foreach (Transform child in t.children.ToArray())
             {
-                if (Collect(child, includeInactive, list, firstOnly) && firstOnly)
-                {
-                    return true;
-                }
+                Collect(child, includeInactive, list);
             }
-            return false;
         }
     }
 }

@@ -63,11 +63,6 @@ namespace UnityEngine
             get { return currentTouches.Length; }
         }
 
-        public static Touch GetTouch(int index)
-        {
-            return currentTouches[index];
-        }
-
         /// <summary>Host-facing: presses or releases a key.</summary>
         public static void SetKey(KeyCode key, bool down)
         {

@@ -18,10 +18,5 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public override string ToString()
-        {
-            return "(x:" + x + ", y:" + y + ", width:" + width + ", height:" + height + ")";
-        }
     }
 }

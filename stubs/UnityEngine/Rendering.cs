@@ -18,7 +18,6 @@ namespace UnityEngine
     {
         public Shader shader;
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public Material(Shader shader)
         {
@@ -31,13 +30,6 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
-            floats = new Dictionary<string, float>(source.floats);
-        }
-
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
         }
 
         public void SetColor(string propertyName, Color value)
@@ -53,13 +45,6 @@ namespace UnityEngine
 
         public void SetFloat(string propertyName, float value)
         {
-            floats[propertyName] = value;
-        }
-
-        public float GetFloat(string propertyName)
-        {
-            float f;
-            return floats.TryGetValue(propertyName, out f) ? f : 0f;
         }
     }
 
@@ -147,8 +132,6 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
-        public int fontSize;
     }
 
     public class Canvas : Behaviour
@@ -163,13 +146,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public static RenderTexture active { get; set; }
-
-        public RenderTexture(int width, int height, int depth)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public class Texture2D : Texture
@@ -280,12 +256,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
+            return new Sprite { texture = texture };
         }
     }
 

@@ -17,16 +17,6 @@ namespace UnityEngine
         {
             get { return content; }
         }
-
-        public byte[] bytes
-        {
-            get { return System.Text.Encoding.UTF8.GetBytes(content); }
-        }
-
-        public override string ToString()
-        {
-            return content;
-        }
     }
 
     public static class Resources
@@ -40,11 +30,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             return Load(path, typeof(T)) as T;
-        }
-
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(TextAsset));
         }
 
         public static Object Load(string path, Type type)
