@@ -161,7 +161,9 @@ public class Host
     /// <summary>None while an ad plays: it covers the screen, as on a phone.</summary>
     public List<Button> ShownButtons()
     {
-        return UnityEngine.Object.FindObjectsOfType<Button>().Where(b => Shown(b) && !Services.AdNetwork.IsShowing).ToList();
+        if (Services.AdNetwork.IsShowing)
+            return new List<Button>();
+        return UnityEngine.Object.FindObjectsOfType<Button>().Where(Shown).ToList();
     }
 
     static IEnumerable<string> ShownGuiButtons()
