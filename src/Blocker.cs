@@ -213,8 +213,12 @@ public class Blocker : Poolable, IEntity
             return;
         }
         wanderBehaviour.enabled = false;
-        // Blocking whenever the next step is next to the player; this overrides a knock-back state
-        // set earlier this frame.
+        // A knock-back set by a hit is left for Update to run; it ends in Blocking.
+        if (blockState == BlockState.PushedBack)
+        {
+            return;
+        }
+        // Blocking whenever the next step is next to the player.
         if (IsTileNextToPlayer(destinationTile))
         {
             blockState = BlockState.Blocking;

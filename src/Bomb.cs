@@ -53,7 +53,7 @@ public class Bomb : Poolable, IEntity
 
     public float TimeRemaining()
     {
-        return fuseTime - currentFuseTime;
+        return currentFuseTime;
     }
 
     /// <summary>

@@ -102,6 +102,7 @@ public class CoinGiftUI : MonoBehaviour {
                     if (hitInfo.collider.gameObject.name == "Bottom" || hitInfo.collider.gameObject.name == "Top")
                     {
                         OpenGift();
+                        return;
                     }
                 }
             }

@@ -44,7 +44,8 @@ public class Flee {
 	/// <summary>
 	/// The main tile's result outranks the secondary tile's, and TRAPPED is only taken from the
 	/// main tile. The secondary check runs last, so when it finds danger its flee direction
-	/// replaces the main tile's. A null main tile leaves status and direction unchanged.
+	/// replaces the main tile's; a trapped secondary tile keeps the main tile's direction. A null
+	/// main tile leaves status and direction unchanged.
 	/// </summary>
 	public void Update(){
 		Tile currentTile = moveable.GetCurrentMainTile ();
@@ -52,6 +53,7 @@ public class Flee {
 		if (currentTile != null) {
 			BombHazard bombHazard;
 			FleeStatus currentTileStatus = IsTileSafe(currentTile, out bombHazard);
+			Direction currentTileFleeDirection = fleeDirection;
 
 			BombHazard secondaryBombHazard;
 			FleeStatus currentSecondaryTileStatus = IsTileSafe(currentSecondaryTile, out secondaryBombHazard);
@@ -60,6 +62,9 @@ public class Flee {
 				status = FleeStatus.TRAPPED;
 			} else if (currentTileStatus == FleeStatus.IN_DANGER) {
 				status = currentTileStatus;
+				if (currentSecondaryTileStatus == FleeStatus.TRAPPED) {
+					fleeDirection = currentTileFleeDirection;
+				}
 			} else if (currentSecondaryTileStatus == FleeStatus.IN_DANGER) {
 				status = currentSecondaryTileStatus;
 			} else {

@@ -41,12 +41,12 @@ public class GiftBoxMeta : MonoBehaviour
 
     void Start () 
     {
-        // World-space pose taken in Start, before the first Hide, so Reset can undo the lid and
-        // bottom animation.
-        startLidPosition = giftLid.transform.position;
-        startLidRotation = giftLid.transform.rotation;
-        startBottomPosition = giftBox.transform.position;
-        startBottomRotation = giftBox.transform.rotation;
+        // Pose within the container, taken in Start before the first Hide, so Reset can undo the
+        // lid and bottom animation wherever the box is and however it is scaled.
+        startLidPosition = giftLid.transform.localPosition;
+        startLidRotation = giftLid.transform.localRotation;
+        startBottomPosition = giftBox.transform.localPosition;
+        startBottomRotation = giftBox.transform.localRotation;
         // The gift starts hidden until Show is called.
         Hide();
     }
@@ -77,10 +77,10 @@ public class GiftBoxMeta : MonoBehaviour
     /// </summary>
     public void Reset()
     {
-        giftLid.transform.position = startLidPosition;
-        giftLid.transform.rotation = startLidRotation;
-        giftBox.transform.position = startBottomPosition;
-        giftBox.transform.rotation = startBottomRotation;
+        giftLid.transform.localPosition = startLidPosition;
+        giftLid.transform.localRotation = startLidRotation;
+        giftBox.transform.localPosition = startBottomPosition;
+        giftBox.transform.localRotation = startBottomRotation;
         // Puts the animator back into its idle state as well as restoring the saved pose.
         boxAnimation.Play("GiftBoxIdle");
     }

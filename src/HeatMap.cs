@@ -142,6 +142,11 @@ public class HeatMap : MonoBehaviour
             GetNodeRowColumnFromIndex(indexNodeRight, out tileRowNew, out tileColumnNew);
         }
 
+        // No neighbour was selected, so there is no tile to give.
+        if (selectedNode == null)
+        {
+            return null;
+        }
         MapNodeToTile(tileRowNew, tileColumnNew, sourceRow, sourceColumn, out newTileRow, out newTileColumn);
         // The map lookup takes the column first and the row second.
         selectedTile = map.GetTileFromPosition(newTileColumn, newTileRow);
@@ -209,6 +214,11 @@ public class HeatMap : MonoBehaviour
             GetNodeRowColumnFromIndex(indexNodeRight, out tileRowNew, out tileColumnNew);
         }
 
+        // No neighbour was selected, so there is no tile to give.
+        if (selectedNode == null)
+        {
+            return null;
+        }
         MapNodeToTile(tileRowNew, tileColumnNew, sourceRow, sourceColumn, out newTileRow, out newTileColumn);
         selectedTile = map.GetTileFromPosition(newTileColumn, newTileRow);
 

@@ -532,8 +532,9 @@ public class Kicker : Poolable, IEntity {
     }
 
     /// <summary>
-    /// This runs only on kickers flagged "kicker". The cooldown counts down to 0, and a new
-    /// drop-and-kick can start only at exactly 0 and only while seeking with no sequence active.
+    /// This runs only on kickers flagged "kicker"; the others only go back to Idle. The cooldown
+    /// counts down to 0, and a new drop-and-kick can start only at exactly 0 and only while
+    /// seeking with no sequence active.
     /// </summary>
     private void KickBehaviour() {
         if ( kicker ) {
@@ -575,12 +576,12 @@ public class Kicker : Poolable, IEntity {
                     // Several of these checks can pass in one frame, and each later KickBomb call
                     // overwrites kickTo, so the last visible direction wins.
                     if (DetectPlayer.IsComponentVisible(LeftTile, currentMainTile, typeof(Player), kickRange) && tileRight != null) {
-                        if ((tileAbove != null && tileAbove.IsFree(Collision.Enemy, collidesWith, null, false)) || ((tileBelow != null && tileBelow.IsFree(Collision.Enemy, collidesWith, null, false)) || (tileLeft != null && tileLeft.IsFree(Collision.Enemy, collidesWith, null, false)))) {
+                        if ((tileAbove != null && tileAbove.IsFree(Collision.Enemy, collidesWith, null, false)) || ((tileBelow != null && tileBelow.IsFree(Collision.Enemy, collidesWith, null, false)) || (tileRight != null && tileRight.IsFree(Collision.Enemy, collidesWith, null, false)))) {
                             KickBomb(Direction.Left);
                         }
                     }
                     if (DetectPlayer.IsComponentVisible(RightTile, currentMainTile, typeof(Player), kickRange) && tileLeft != null) {
-                        if ((tileAbove != null && tileAbove.IsFree(Collision.Enemy, collidesWith, null, false)) || ((tileBelow != null && tileBelow.IsFree(Collision.Enemy, collidesWith, null, false)) || (tileRight != null && tileRight.IsFree(Collision.Enemy, collidesWith, null, false)))) {
+                        if ((tileAbove != null && tileAbove.IsFree(Collision.Enemy, collidesWith, null, false)) || ((tileBelow != null && tileBelow.IsFree(Collision.Enemy, collidesWith, null, false)) || (tileLeft != null && tileLeft.IsFree(Collision.Enemy, collidesWith, null, false)))) {
                             KickBomb(Direction.Right);
                         }
                     }
@@ -608,6 +609,10 @@ public class Kicker : Poolable, IEntity {
                     kickerState = KickerState.Idle;
                     break;
             }
+        } else {
+            // A kicker without the drop-and-kick goes back to Idle each frame as well, so it does
+            // not stay in Fleeing.
+            kickerState = KickerState.Idle;
         }
     }
 
@@ -714,17 +719,17 @@ public class Kicker : Poolable, IEntity {
         Tile tileToTheLeft = map.GetTileToTheLeft(currentMainTile);
         Tile tileToTheRight = map.GetTileToTheRight(currentMainTile);
 
-        // Player.Instance must exist here. The checks further down call GetCurrentTile again
-        // without a null guard, so they need a player tile to work.
+        // Player.Instance must exist here. With no player tile (falling or jumping), nobody is in
+        // the path.
         Tile playerTile = Player.Instance.GetCurrentTile();
 
         bool localDidKickBomb = false;
 
         if (tileAbove != null && tileAbove.HasBomb() && map.GetTileAbove(tileAbove) != null && map.GetTileAbove(tileAbove).IsFree(Collision.Bomb, collidable, null, false)) {
-            // A bomb next to the player's tile is left alone.
+            // A bomb next to the player's tile, or in the player's column, is left alone.
             if (playerTile != null && map.DoesTileNeighbourTile(tileAbove, playerTile)) {
                 // Dont kick if player is close
-            }else if(tileAbove.HasBomb() && tileAbove.r == Player.Instance.GetCurrentTile().r){
+            }else if(tileAbove.HasBomb() && playerTile != null && tileAbove.c == playerTile.c){
                 // Dont kick if player is in path
             }else{
                 localDidKickBomb = true;
@@ -732,11 +737,11 @@ public class Kicker : Poolable, IEntity {
                 moveable.MoveUp();
             }
         } else if (tileBelow != null && tileBelow.HasBomb() && map.GetTileBelow(tileBelow) != null && map.GetTileBelow(tileBelow).IsFree(Collision.Bomb, collidable, null, false)) {
-            // Same rule as above for the bomb below: it is not kicked when it sits next to the
-            // player.
+            // Same rules as above for the bomb below: it is not kicked when it sits next to the
+            // player or in the player's column.
             if (playerTile != null && map.DoesTileNeighbourTile(tileBelow, playerTile)) {
                 // Dont kick if player is close
-            }else if(tileBelow.HasBomb() && tileBelow.r == Player.Instance.GetCurrentTile().r){
+            }else if(tileBelow.HasBomb() && playerTile != null && tileBelow.c == playerTile.c){
                 // Dont kick if player is in path
             }else{
                 localDidKickBomb = true;
@@ -744,10 +749,10 @@ public class Kicker : Poolable, IEntity {
                 moveable.MoveDown();
             }
         } else if (tileToTheLeft != null && tileToTheLeft.HasBomb() && map.GetTileToTheLeft(tileToTheLeft) != null && map.GetTileToTheLeft(tileToTheLeft).IsFree(Collision.Bomb, collidable, null, false)) {
-            // For horizontal pushes, a bomb in the same column as the player is also left alone.
+            // For horizontal pushes, a bomb in the same row as the player is also left alone.
             if (playerTile != null && map.DoesTileNeighbourTile(tileToTheLeft, playerTile)) {
                 // Dont kick if player is close
-            }else if(tileToTheLeft.HasBomb() && tileToTheLeft.c == Player.Instance.GetCurrentTile().c){
+            }else if(tileToTheLeft.HasBomb() && playerTile != null && tileToTheLeft.r == playerTile.r){
                 // Dont kick if player is in path
             }else{
                 localDidKickBomb = true;
@@ -757,7 +762,7 @@ public class Kicker : Poolable, IEntity {
         } else if (tileToTheRight != null && tileToTheRight.HasBomb() && map.GetTileToTheRight(tileToTheRight) != null && map.GetTileToTheRight(tileToTheRight).IsFree(Collision.Bomb, collidable, null, false)) {
             if (playerTile != null && map.DoesTileNeighbourTile(tileToTheRight, playerTile)) {
                 // Dont kick if player is close
-            }else if(tileToTheRight.HasBomb() && tileToTheRight.c == Player.Instance.GetCurrentTile().c){
+            }else if(tileToTheRight.HasBomb() && playerTile != null && tileToTheRight.r == playerTile.r){
                 // Dont kick if player is in path
             }else{
                 localDidKickBomb = true;
@@ -1081,6 +1086,16 @@ public class Kicker : Poolable, IEntity {
     public void Reset() {
         alive = true;
         health = 100;
+        // A kicker that died mid-sequence starts its next life with none under way.
+        kickState = KickBehaviourState.None;
+        bombDropped = false;
+        animationDropBombTriggered = false;
+        dropBombTime = 0f;
+        currentActionTime = 0f;
+        kickingBomb = false;
+        kickAnimationStarted = false;
+        aborted = false;
+        moveableAnimation.enabled = true;
         wanderBehaviour.Reset();
     }
 

@@ -1156,8 +1156,13 @@ public class MapGeneration : MonoBehaviour
         {
             Tile tile = lastTileRow[i];
             // The ring slot is cleared before recycling, so GetIndex no longer finds a pooled tile
-            // there. If the row is outside the live range, GetIndex returns -1.
-            tiles[GetIndex(tile.r, tile.c)] = null;
+            // there. A row already outside the live range gives -1; its slot now holds a newer row
+            // and is left alone.
+            int index = GetIndex(tile.r, tile.c);
+            if (index != -1)
+            {
+                tiles[index] = null;
+            }
             if (tile != null)
             {
                 RecycleTile(tile);
@@ -1964,7 +1969,7 @@ public class MapGeneration : MonoBehaviour
                     {
                         if (layTile.HasEntity())
                         {
-                            IEntity enemy = layTile.GetComponent<IEntity>();
+                            IEntity enemy = layTile.GetEntity().GetComponent<IEntity>();
                             enemy.Remove();
                         }
                     }

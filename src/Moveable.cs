@@ -206,7 +206,7 @@ public class Moveable : MonoBehaviour
 
 		UpdateCurrentTiles ();
 
-		if (IsJumping ())
+		if (IsJumping () || movementState == Movement.JumpOff)
 			jumpCurrentTime += Time.deltaTime;
 
 
@@ -232,6 +232,8 @@ public class Moveable : MonoBehaviour
 				} else {
 					MovementState = lastGoodMovement;
 				}
+			} else {
+				movementOccuring = false;
 			}
 
 		}
@@ -773,8 +775,8 @@ public class Moveable : MonoBehaviour
 	public bool IsJumping ()
 	{
 
-		// JumpOff is not counted here. Its timer is not advanced in Update, and Move calls can
-		// override it.
+		// JumpOff is not counted here, so Move calls can override it. Update still advances its
+		// timer.
 		return ((movementState == Movement.JumpUp || movementState == Movement.JumpDown || movementState == Movement.JumpLeft || movementState == Movement.JumpRight));
 	}
 
@@ -789,7 +791,7 @@ public class Moveable : MonoBehaviour
 			Tile above = map.GetTileAbove (tp);
 
 
-			if (above.IsFree (this)) {
+			if (above != null && above.IsFree (this)) {
 
 				jumpFrom = this.gameObject.transform.position;
 				jumpTo = above.transform.position;
@@ -848,6 +850,7 @@ public class Moveable : MonoBehaviour
 	
 		if (GetCurrentMainTile () != null) {
 			GetCurrentMainTile ().RemoveEntity (this.gameObject);
+			GetCurrentMainTile ().RemoveItem (this.gameObject);
 
 			Bomb b = GetComponent<Bomb> ();
 

@@ -74,6 +74,7 @@ public class ObjectPool
             for(int i = 0; i < regrowAmount; i++)
             {
                 GameObject go = (GameObject)GameObject.Instantiate(clone);
+                go.SetActive(false);
                 if (root != null)
                 {
                     go.transform.parent = root.transform;

@@ -101,13 +101,13 @@ public class Zombie : Poolable, IEntity
             hitCooldown = hitInterval;
         }
 
-        // No path gives null or, off the heat map, a tile that is not a neighbour.
+        // No path, on or off the heat map, gives null.
         Tile destinationTile = null;
         if (HeatMap.Instance != null)
         {
             destinationTile = HeatMap.Instance.GetCheapestNeighbourTile(currentMainTile.r, currentMainTile.c);
         }
-        if (destinationTile == null || !map.DoesTileNeighbourTile(currentMainTile, destinationTile))
+        if (destinationTile == null)
         {
             if (!wanderBehaviour.enabled)
             {

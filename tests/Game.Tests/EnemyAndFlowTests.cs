@@ -81,6 +81,14 @@ public class EnemyAndFlowTests : GameTest
     {
         Play();
         Blocker blocker = Put<Blocker>(Map.blockerPool, 2, 2);
+        Blocker top = Put<Blocker>(Map.blockerPool, 4, Map.LastRowIndex);
+        Run("wait 1");
+        // A blast that does not kill knocks it a tile away; on the top row there is none above.
+        Map.CreateInstaExplodeBomb(Map.GetTileFromPosition(3, 2));
+        Map.CreateInstaExplodeBomb(Map.GetTileFromPosition(4, Map.LastRowIndex - 1));
+        Run("wait 30");
+        Assert.Equal("1,2", At(blocker));
+        Assert.EndsWith("," + Map.LastRowIndex, At(top));
         Run("wait 240");
         // It stops where its next step would touch the player (7,1).
         Assert.Equal("5,1", At(blocker));
@@ -102,6 +110,48 @@ public class EnemyAndFlowTests : GameTest
         Assert.Equal("7,2", At(bomb));
         Run("wait 60");
         Assert.Equal(MenuFlow.Screen.Continue, Screen);
+    }
+
+    [Fact]
+    public void AKickerKicksABombBesideItOnlyWhenThePlayerIsOutOfItsLine()
+    {
+        Play();
+        Map.ClearAreaOfEnemies(Map.FirstRowIndex, Map.LastRowIndex + 1, 0, Map.Columns);
+        // Yellow kickers only chase, so a bomb moves only if it is kicked. The player is at (7, 1).
+        bool Kicked(int kickerColumn, int kickerRow, int bombColumn, int bombRow)
+        {
+            Kicker kicker = Put<Kicker>(Map.kickerYellowPool, kickerColumn, kickerRow);
+            Bomb bomb = Map.CreateKickableBomb(Map.GetTileFromPosition(bombColumn, bombRow), Bomb.BombType.BLACK).GetComponent<Bomb>();
+            Run("wait 60");
+            bool moved = At(bomb) != bombColumn + "," + bombRow;
+            bomb.Remove();
+            kicker.Remove();
+            return moved;
+        }
+        Assert.False(Kicked(7, 6, 7, 5)); // down the player's column
+        Assert.False(Kicked(3, 1, 4, 1)); // along the player's row
+        Assert.True(Kicked(3, 0, 3, 1)); // up column 3, where nobody is
+        // Once out of a bomb's line, a kicker seeks the player again.
+        Kicker chaser = Put<Kicker>(Map.kickerYellowPool, 7, 6);
+        Bomb seen = Map.CreateKickableBomb(Map.GetTileFromPosition(7, 5), Bomb.BombType.BLACK).GetComponent<Bomb>();
+        Run("wait 30");
+        seen.Remove();
+        Run("wait 240");
+        Assert.Equal("7,2", At(chaser));
+    }
+
+    [Fact]
+    public void AKickerKilledMidKickComesBackFromItsPoolWithNoKickUnderWay()
+    {
+        Play();
+        Kicker kicker = Put<Kicker>(Map.kickerBlackPool, 7, 5);
+        Run("wait 20");
+        Assert.NotEqual(Kicker.KickBehaviourState.None, kicker.kickState);
+        kicker.Damage(100, Direction.Up);
+        Run("wait 120");
+        Assert.False(kicker.CheckedOut);
+        Assert.Equal(Kicker.KickBehaviourState.None, kicker.kickState);
+        Assert.True(kicker.moveableAnimation.enabled);
     }
 
     [Fact]

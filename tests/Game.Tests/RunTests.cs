@@ -139,6 +139,14 @@ public class RunTests : GameTest
         Assert.True(Map.FirstRowIndex >= 1);
         Assert.Equal(Map.FirstRowIndex + 25, Map.LastRowIndex);
         Assert.Null(At(7, 0));
+        // At the script's own fall rate, rows start to fall faster than they land; moving the map
+        // on a row at once recycles all those still falling.
+        Map.fallRateSpeed = 0.2f;
+        Run("wait 60");
+        int first = Map.FirstRowIndex;
+        Map.GenerateNewRows(1);
+        Assert.Equal(first + 1, Map.FirstRowIndex);
+        Assert.Equal(first + 26, Map.LastRowIndex);
     }
 
     [Fact]
@@ -235,8 +243,12 @@ public class RunTests : GameTest
         PutBomb(7, 4);
         Bomb inReach = PutBomb(2, 4);
 
-        PutBomb(4, 4).StartFuse();
-        Run("wait 150");
+        Bomb lit = PutBomb(4, 4);
+        lit.StartFuse();
+        Run("wait 30");
+        // Half a second in, the fuse has half a second less left.
+        Assert.InRange(lit.TimeRemaining(), lit.fuseTime - 0.6f, lit.fuseTime - 0.4f);
+        Run("wait 120");
 
         Assert.Equal(TileType.FLOOR, At(6, 4).type);
         Assert.True(At(4, 6).HasBomb(), Where);
